@@ -16,12 +16,6 @@ namespace Regedt32
 
         static int Main(string[] args)
         {
-            if (args.Length != 2 || args[0] != "/s")
-            {
-                Console.Error.WriteLine("usage: regedt32 /s FILE");
-                return 1;
-            }
-
             String[] lines = File.ReadAllLines(args[1]);
             if (lines.Length == 0 || lines[0].Trim() != "Windows Registry Editor Version 5.00")
             {
